@@ -1,4 +1,4 @@
-using Designite.Utils;
+using Wellarex.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;

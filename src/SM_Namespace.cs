@@ -168,7 +168,7 @@ namespace SourceModel
         //We need method for our own reasons. When a single file contains many classes with generic arguments (e.g., unity), Roslyn's mechanism is returning the same syntax node
         //for all classes without generic arguments, failing to create multiple syntax nodes (although it returns multiple nodes when there is a generic argument). 
         //Our wrapper method GetName below works around this limitation. 
-        private String GetName(BaseTypeDeclarationSyntax typeDeclaration)
+        internal String GetName(BaseTypeDeclarationSyntax typeDeclaration)
         {
             // Only class type parameters are appended: class A<T, U> becomes "A<T,U>", so A and
             // A<T> are kept as different types. Generic structs and interfaces keep their bare
@@ -224,7 +224,7 @@ namespace SourceModel
         }
 
         /// <summary>
-        /// A reference to another namespace adds a new entry with count 0, and later references to
+        /// A reference to another namespace adds a new entry with count 1, and later references to
         /// that namespace raise the count. References back into this namespace are never counted.
         /// Needs SetDsMindex on the target namespaces beforehand, because RefIndex is copied when
         /// the entry is made.
@@ -249,6 +249,7 @@ namespace SourceModel
                         SM_RefCountNs sM_RefCountNs = new SM_RefCountNs();
                         sM_RefCountNs.RefferedNs = item.Type.GetNamespace();
                         sM_RefCountNs.RefIndex = sM_RefCountNs.RefferedNs.GetDsmIndex();
+                        sM_RefCountNs.RefCount = 1;
                         _fanOutNsWithRefCountList.Add(sM_RefCountNs);
                     }
                 }

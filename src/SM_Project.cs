@@ -369,6 +369,7 @@ namespace SourceModel
                             SM_RefCountPrj sM_RefCountNs = new SM_RefCountPrj();
                             sM_RefCountNs.RefferedPrj = refType.Type.GetNamespace().GetProject();
                             sM_RefCountNs.RefIndex = sM_RefCountNs.RefferedPrj.GetDsmIndex();
+                            sM_RefCountNs.RefCount = 1;
                             _fanOutPrjWithRefCountList.Add(sM_RefCountNs);
                         }
                     }
