@@ -77,8 +77,8 @@ namespace SourceModel.Tests
         {
             Assert.Equal(10 + 19, Samples.Type("Shop.Core", "Order").GetLoc());
             Assert.Equal(4 + 3 + 3, Samples.Namespace("Shop.Util").GetTotalLoc());
-            int fileLines = File.ReadAllLines(Path.Combine(Samples.Folder, "Shop.App", "OrderService.cs")).Length + File.ReadAllLines(Path.Combine(Samples.Folder, "Shop.App", "Report.cs")).Length;
-            Assert.Equal(fileLines, Samples.Project("Shop.App").GetFileLoc());
+            // Both types of Shop.App lie in one file, which is counted once.
+            Assert.Equal(File.ReadAllLines(Path.Combine(Samples.Folder, "Shop.App", "OrderService.cs")).Length, Samples.Project("Shop.App").GetFileLoc());
         }
     }
 }
