@@ -97,18 +97,13 @@ namespace SourceModel
                 {
                     foreach (SM_Method method in _parentClass.GetMethodList())
                     {
-                        if (method.IsDeclaredBy(symbol) && !_calledMethodList.Contains(method))
+                        if (IsDeclaredBy(symbol, method._methodDeclaration) && !_calledMethodList.Contains(method))
                         {
                             _calledMethodList.Add(method);
                         }
                     }
                 }
             }
-        }
-
-        private bool IsDeclaredBy(ISymbol symbol)
-        {
-            return symbol.OriginalDefinition.DeclaringSyntaxReferences.Any(x => x.SyntaxTree == _methodDeclaration.SyntaxTree && x.Span == _methodDeclaration.Span);
         }
     }
 }

@@ -2,6 +2,7 @@ using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.CSharp.Syntax;
 using System;
+using System.Linq;
 
 namespace SourceModel
 {
@@ -86,7 +87,16 @@ namespace SourceModel
 
         private static bool IsPrimitive(SpecialType specialType)
         {
-            return specialType == SpecialType.System_Object || specialType == SpecialType.System_String || (specialType >= SpecialType.System_Boolean && specialType <= SpecialType.System_Double) || specialType == SpecialType.System_Decimal;
+            // Boolean through String are bool, char, the integral types, decimal, float, double and string.
+            return specialType == SpecialType.System_Object || (specialType >= SpecialType.System_Boolean && specialType <= SpecialType.System_String);
+        }
+
+        /// <summary>
+        /// True when the symbol is declared by the given declaration node.
+        /// </summary>
+        internal static bool IsDeclaredBy(ISymbol symbol, SyntaxNode declaration)
+        {
+            return symbol.OriginalDefinition.DeclaringSyntaxReferences.Any(x => x.SyntaxTree == declaration.SyntaxTree && x.Span == declaration.Span);
         }
 
         /// <summary>

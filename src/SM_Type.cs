@@ -115,14 +115,7 @@ namespace SourceModel
         /// </summary>
         internal bool IsDeclaredBy(ISymbol symbol)
         {
-            foreach (SyntaxReference reference in symbol.OriginalDefinition.DeclaringSyntaxReferences)
-            {
-                if (_typeDeclarations.Any(x => x.SyntaxTree == reference.SyntaxTree && x.Span == reference.Span))
-                {
-                    return true;
-                }
-            }
-            return false;
+            return _typeDeclarations.Any(x => IsDeclaredBy(symbol, x));
         }
 
         internal void PopulateHierarchyInfo()
