@@ -584,9 +584,9 @@ namespace SourceModel
         }
 
         /// <summary>
-        /// Single pass: each non-empty group absorbs the later or earlier groups related to it, and
-        /// those groups are emptied so they are not emitted twice. The groups passed in are changed
-        /// by this.
+        /// Each non-empty group absorbs the later or earlier groups related to it, scanning again
+        /// until none is left, and those groups are emptied so they are not emitted twice. The
+        /// groups passed in are changed by this.
         /// </summary>
         private List<List<SM_Type>> MergeLists(List<List<SM_Type>> listList)
         {
@@ -608,17 +608,23 @@ namespace SourceModel
                 {
                     List<SM_Type> curList = new List<SM_Type>();
                     curList.AddRange(items);
-                    foreach (List<SM_Type> items2 in listList)
+                    bool isMerged;
+                    do
                     {
-                        if (!items.Equals(items2))
+                        isMerged = false;
+                        foreach (List<SM_Type> items2 in listList)
                         {
-                            if (IsMergeable(curList, items2))
+                            if (!items.Equals(items2))
                             {
-                                curList.AddRange(items2);
-                                items2.Clear();
+                                if (IsMergeable(curList, items2))
+                                {
+                                    curList.AddRange(items2);
+                                    items2.Clear();
+                                    isMerged = true;
+                                }
                             }
                         }
-                    }
+                    } while (isMerged);
                     mergedListList.Add(curList);
                 }
             }

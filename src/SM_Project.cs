@@ -208,11 +208,8 @@ namespace SourceModel
             }
 
             // This is called only after every file has been registered with its namespaces, so
-            // that CreateTypeInfo scans all files of each namespace. Its cancellation result is
-            // ignored.
-            CreateNamespaceDescendentInfo();
-
-            return true;
+            // that CreateTypeInfo scans all files of each namespace.
+            return CreateNamespaceDescendentInfo();
         }
 
         private bool CreateNamespaceInfo(SM_SourceFile cunit, int minProgress)

@@ -30,6 +30,8 @@ namespace SourceModel.Tests
             Assert.Equal(new[] { Samples.Type("Shop.Util", "Clock") }, util.getResponsibleClasses_FC_LCC(0.5f));
 
             Assert.Equal(0, Samples.Namespace("Shop.Core.Pricing").GetLcc());
+            // Route and Label join only through Weight, whose group is merged in after Label's was passed.
+            Assert.Equal(0, Samples.Namespace("Shop.Graph").GetLcc());
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace SourceModel.Tests
         [Fact]
         public void BuildsNamespacesTypesFieldsAndMethods()
         {
-            Assert.Equal(new[] { "Shop.Core", "Shop.Core.Pricing", "Shop.Util" }, Samples.Names(Samples.Project("Shop.Core").GetAllNamespaces()));
+            Assert.Equal(new[] { "Shop.Core", "Shop.Core.Pricing", "Shop.Graph", "Shop.Util" }, Samples.Names(Samples.Project("Shop.Core").GetAllNamespaces()));
             Assert.Equal(new[] { "OrderService", "Report" }, Samples.Names(Samples.Namespace("Shop.App").GetAllTypes()));
 
             // The partial class is one type holding the members of both files.
