@@ -74,14 +74,14 @@ namespace SourceModel
             }
             catch (InvalidProjectFileException e)
             {
-                _exceptionType = "Exception_InvalidProject";
+                _exceptionType = ExceptionTypes.ExInvalidProject;
                 _errorHelpKeyword = e.HelpKeyword;
                 _errorMsg = e.Message;
                 return false;
             }
             catch (Exception e)
             {
-                _exceptionType = "Exception_Unknown";
+                _exceptionType = ExceptionTypes.ExUnknown;
                 _errorMsg = e.Message;
                 string innerException = e.InnerException != null ? e.InnerException.Message : "";
                 Logger.getInstance().log(e.Message + " InnerMsg: " + innerException + "StackTrace: " + e.StackTrace, LogMsgType.ERROR, "", TelemetrySource.DOTNETLIB);
