@@ -17,11 +17,9 @@ namespace SourceModel
         /// </summary>
         public float Compute(List<SM_Method> methodList, bool isExceptionalCase)
         {
-            float response = -1f;
             if (isExceptionalCase)
             {
-                response = -1f;
-                return response;
+                return -1f;
             }
             //   * * * Step 1: Identify the number of method-components in a class based on similarity among methods
             List<List<SM_Method>> listList = GetSimilarMethodsList(methodList);
@@ -37,6 +35,7 @@ namespace SourceModel
 
             //    * * * Step 3: Compute LCOM
             int Ncon = methodList.Count;
+            float response;
             // Guards the division; an empty method list scores 0, not NaN.
             if (Ncon > 0)
             {

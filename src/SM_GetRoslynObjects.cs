@@ -24,8 +24,7 @@ namespace SourceModel
             try
             {
                 MSBuildWorkspace workspace = MSBuildWorkspace.Create();
-                Solution solution = workspace.OpenSolutionAsync(solutionPath).Result;
-                return solution;
+                return workspace.OpenSolutionAsync(solutionPath).Result;
             }
             catch (ReflectionTypeLoadException exc)
             {
@@ -35,10 +34,9 @@ namespace SourceModel
             catch (Exception exc)
             {
                 string innerMsg = exc.InnerException != null ? exc.InnerException.Message : "";
-                string loadingErrors = "";
                 // A list of the loaded assemblies is appended to help diagnose assembly version
                 // conflicts when a load fails.
-                loadingErrors = "Loaded DLLs: " + getLoadedDllInfo();
+                string loadingErrors = "Loaded DLLs: " + getLoadedDllInfo();
                 Logger.getInstance().log(exc.Message + " InnerMsg: " + innerMsg + "StackTrace: " + exc.StackTrace + loadingErrors, LogMsgType.ERROR);
                 return null;
             }
@@ -72,8 +70,7 @@ namespace SourceModel
             try
             {
                 MSBuildWorkspace workspace = MSBuildWorkspace.Create();
-                Project prj = workspace.OpenProjectAsync(prjFilePath).Result;
-                return prj;
+                return workspace.OpenProjectAsync(prjFilePath).Result;
             }
             catch (ReflectionTypeLoadException exc)
             {
@@ -83,8 +80,7 @@ namespace SourceModel
             catch (Exception exc)
             {
                 string innerMsg = exc.InnerException != null ? exc.InnerException.Message : "";
-                string loadingErrors = "";
-                loadingErrors = "Loaded DLLs: " + getLoadedDllInfo();
+                string loadingErrors = "Loaded DLLs: " + getLoadedDllInfo();
                 Logger.getInstance().log(exc.Message + " InnerMsg: " + innerMsg + "StackTrace: " + exc.StackTrace + loadingErrors, LogMsgType.ERROR);
                 throw; //fail fast
             }
@@ -106,8 +102,7 @@ namespace SourceModel
 
         public Compilation GetCompiledCode(Project prj)
         {
-            Compilation comp = prj.GetCompilationAsync().Result;
-            return comp;
+            return prj.GetCompilationAsync().Result;
         }
 
         /// <summary>

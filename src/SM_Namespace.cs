@@ -188,7 +188,7 @@ namespace SourceModel
                             {
                                 argumentList += ",";
                             }
-                            argumentList = argumentList + argument.Identifier + "";
+                            argumentList = argumentList + argument.Identifier;
                         }
                     }
                 }
@@ -456,8 +456,7 @@ namespace SourceModel
                 _lcc = 0;
             }
 
-            decimal d = (decimal)_lcc;
-            _lcc = (float)decimal.Round(d, 2);
+            _lcc = (float)decimal.Round((decimal)_lcc, 2);
         }
 
         /// <summary>

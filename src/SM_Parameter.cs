@@ -24,8 +24,7 @@ namespace SourceModel
             // The first descendant node that resolves to a primitive type or a known type sets the
             // parameter type. If none resolves, both stay unset and the parameter reads as
             // non-primitive.
-            var nodes = _parameterDec.DescendantNodes();
-            foreach (var node in nodes)
+            foreach (var node in _parameterDec.DescendantNodes())
             {
                 var typeInfoObj = ResolveType(node, _parentMethod.GetClass().GetNamespace().GetProject());
                 if (typeInfoObj != null && (typeInfoObj.IsPrimitive || typeInfoObj.Type != null))

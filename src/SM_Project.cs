@@ -148,7 +148,7 @@ namespace SourceModel
         {
             foreach (SM_SourceFile sourceFile in sourceFiles)
             {
-                if (sourceFile.GetFilename().Equals(cls.SyntaxTree.FilePath.ToString()))
+                if (sourceFile.GetFilename().Equals(cls.SyntaxTree.FilePath))
                 {
                     return sourceFile;
                 }
