@@ -7,10 +7,10 @@ namespace SourceModel
     /// </summary>
     public class SM_CatchBlock
     {
-        public SM_CatchBlock(CatchClauseSyntax catchClause, int p)
+        public SM_CatchBlock(CatchClauseSyntax catchClause, int statementCount)
         {
             CatchClause = catchClause;
-            StatementCount = p;
+            StatementCount = statementCount;
         }
 
         public CatchClauseSyntax CatchClause { get; set; }

@@ -22,13 +22,13 @@ namespace SourceModel
         private bool _isFieldTypeGenerated = false;
         private bool _isPrimitiveType = true;
 
-        public SM_Field(FieldDeclarationSyntax fieldDeclaration, VariableDeclaratorSyntax variableInitializer, SM_Type parentClass)
+        public SM_Field(FieldDeclarationSyntax fieldDeclaration, VariableDeclaratorSyntax variableDeclarator, SM_Type parentClass)
         {
             _fieldDeclaration = fieldDeclaration;
             _parentClass = parentClass;
 
             //STEP 1: Get Name
-            this.Name = Convert.ToString(variableInitializer.Identifier.Value);
+            this.Name = Convert.ToString(variableDeclarator.Identifier.Value);
             SetAccessibility(fieldDeclaration.Modifiers);
             SetStaticModifier(fieldDeclaration.Modifiers);
             SetConstModifier(fieldDeclaration.Modifiers);

@@ -218,9 +218,9 @@ namespace SourceModel
             }
         }
 
-        public void SetDsMindex(int p)
+        public void SetDsMindex(int index)
         {
-            _indexDsm = p;
+            _indexDsm = index;
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace SourceModel
         /// </summary>
         public double GetInstabilityMetric()
         {
-            double total = get_ca_incomingDepList() + get_ce_outgoingDepCount();
+            double total = get_ca_incomingDepCount() + get_ce_outgoingDepCount();
             double Ce = get_ce_outgoingDepCount();
             if(total > 0)
             {
@@ -287,7 +287,7 @@ namespace SourceModel
         /// so a namespace of the same name in another project counts as internal. The result is
         /// cached on the first call.
         /// </summary>
-        private int get_ca_incomingDepList()
+        private int get_ca_incomingDepCount()
         {
             if (_caIncomingDepList == null)
             {

@@ -83,11 +83,11 @@ namespace SourceModel
             {
                 _exceptionType = ExceptionTypes.ExUnknown;
                 _errorMsg = e.Message;
-                string innerException = e.InnerException != null ? e.InnerException.Message : "";
-                Logger.getInstance().log(e.Message + " InnerMsg: " + innerException + "StackTrace: " + e.StackTrace, LogMsgType.ERROR, "", TelemetrySource.DOTNETLIB);
+                string innerMsg = e.InnerException != null ? e.InnerException.Message : "";
+                Logger.getInstance().log(e.Message + " InnerMsg: " + innerMsg + "StackTrace: " + e.StackTrace, LogMsgType.ERROR, "", TelemetrySource.DOTNETLIB);
                 // This inner message is the sign of a duplicate ProjectReference in the .csproj,
                 // so a hint is logged for the user.
-                if (innerException.Equals("An item with the same key has already been added."))
+                if (innerMsg.Equals("An item with the same key has already been added."))
                 {
                     Logger.getInstance().log("It seems that the .csproj file contains duplicate references to a project; please remove the duplicate reference(s) by editing the 'ProjectReference' tag in the .csproj file manually.", LogMsgType.ERROR, "", TelemetrySource.DOTNETLIB);
                 }
@@ -131,7 +131,7 @@ namespace SourceModel
             {
                 foreach (BaseTypeDeclarationSyntax item in tree.GetRoot().DescendantNodesAndSelf().Where(x => x.IsKind(SyntaxKind.ClassDeclaration) || x.IsKind(SyntaxKind.InterfaceDeclaration) || x.IsKind(SyntaxKind.EnumDeclaration) || x.IsKind(SyntaxKind.StructDeclaration)))
                 {
-                    SM_SourceFile sM_SourceFile = IsContains(_sourceFiles, item);
+                    SM_SourceFile sM_SourceFile = FindSourceFile(_sourceFiles, item);
                     if (sM_SourceFile == null)
                     {
                         _sourceFiles.Add(new SM_SourceFile(this, item));
@@ -144,7 +144,7 @@ namespace SourceModel
             }
         }
 
-        private SM_SourceFile IsContains(List<SM_SourceFile> sourceFiles, BaseTypeDeclarationSyntax cls)
+        private SM_SourceFile FindSourceFile(List<SM_SourceFile> sourceFiles, BaseTypeDeclarationSyntax cls)
         {
             foreach (SM_SourceFile sourceFile in sourceFiles)
             {
@@ -290,11 +290,11 @@ namespace SourceModel
             return false;
         }
 
-        private void ReportProgress(int p)
+        private void ReportProgress(int progress)
         {
             if (_worker != null)
             {
-                _worker.ReportProgress(p);
+                _worker.ReportProgress(progress);
             }
         }
 
@@ -335,9 +335,9 @@ namespace SourceModel
             return _allProjectList;
         }
 
-        public void SetDsMindex(int p)
+        public void SetDsMindex(int index)
         {
-            _dsmIndex = p;
+            _dsmIndex = index;
         }
 
         /// <summary>
@@ -363,11 +363,11 @@ namespace SourceModel
                         }
                         if (!isContains && !(refType.Type.GetNamespace().GetProject().Equals(this)))
                         {
-                            SM_RefCountPrj sM_RefCountNs = new SM_RefCountPrj();
-                            sM_RefCountNs.RefferedPrj = refType.Type.GetNamespace().GetProject();
-                            sM_RefCountNs.RefIndex = sM_RefCountNs.RefferedPrj.GetDsmIndex();
-                            sM_RefCountNs.RefCount = 1;
-                            _fanOutPrjWithRefCountList.Add(sM_RefCountNs);
+                            SM_RefCountPrj sM_RefCountPrj = new SM_RefCountPrj();
+                            sM_RefCountPrj.RefferedPrj = refType.Type.GetNamespace().GetProject();
+                            sM_RefCountPrj.RefIndex = sM_RefCountPrj.RefferedPrj.GetDsmIndex();
+                            sM_RefCountPrj.RefCount = 1;
+                            _fanOutPrjWithRefCountList.Add(sM_RefCountPrj);
                         }
                     }
 
